@@ -40,9 +40,8 @@ namespace DeliciousBookmarkPlugin
                 username = form.Username;
                 // Return the HTML to display
                 newContent = Parse(form.Username, lastPostTime);
+                SaveConfig(_configFileName, DateTime.Now, username);
             }
-            // This also runs on Cancel, so the saved date moves to today either way.
-            SaveConfig(_configFileName, DateTime.Now, username);
             // Inform the caller that the content
             // was successfully created (DialogResult.OK)
             // or that the operation was cancelled
