@@ -49,6 +49,18 @@ namespace DeliciousBookmarkPlugin
             return result;
         }
 
+        // The Options button: change the saved username; the last post's date stays.
+        public override void EditOptions(IWin32Window dialogOwner)
+        {
+            string username;
+            DateTime lastPostTime;
+            LoadConfig(_configFileName, out lastPostTime, out username);
+            DeliciousUsernameForm form = new DeliciousUsernameForm();
+            form.Username = username;
+            if (form.ShowDialog() == DialogResult.OK)
+                SaveConfig(_configFileName, lastPostTime, form.Username);
+        }
+
         string Parse(string username, DateTime lastPostTime)
         {
             string content = "";

@@ -114,4 +114,15 @@ public class PluginTests
         Assert.DoesNotContain("No new bookmarks", content);
         Assert.Contains("No new bookmarks till now", Insert(null));
     }
+
+    [Fact]
+    public void OptionsChangeUsernameAndKeepDate()
+    {
+        SaveConfig("2026/11/1", "bob");
+        Answer("carol", true);
+        new DeliciousBookmarkPlugin.DeliciousBookmarkPlugin().EditOptions(null);
+        Assert.Equal("bob", _shown);
+        Assert.Equal("carol", Saved("//username/@name"));
+        Assert.Equal("2026/11/1", Saved("//lastposttime/@time"));
+    }
 }

@@ -32,5 +32,8 @@ namespace WindowsLive.Writer.Api
     public abstract class ContentSource
     {
         public abstract DialogResult CreateContent(IWin32Window dialogOwner, ref string newContent);
+        public virtual void EditOptions(IWin32Window dialogOwner)
+        {
+        }
     }
 }
