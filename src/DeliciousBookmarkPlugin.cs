@@ -42,6 +42,7 @@ namespace DeliciousBookmarkPlugin
                 newContent = Parse(form.Username, lastPostTime);
                 SaveConfig(_configFileName, DateTime.Now, username);
             }
+            form.Dispose();
             // Inform the caller that the content
             // was successfully created (DialogResult.OK)
             // or that the operation was cancelled
@@ -59,6 +60,7 @@ namespace DeliciousBookmarkPlugin
             form.Username = username;
             if (form.ShowDialog() == DialogResult.OK)
                 SaveConfig(_configFileName, lastPostTime, form.Username);
+            form.Dispose();
         }
 
         string Parse(string username, DateTime lastPostTime)
@@ -80,17 +82,16 @@ namespace DeliciousBookmarkPlugin
             settings.DtdProcessing = DtdProcessing.Ignore;
             // Ignore skips any DOCTYPE in the feed; the default setting, Prohibit, would throw on
             // one.
-            XmlReader reader = XmlReader.Create(delURL, settings);
-            XPathDocument d = new XPathDocument(reader);
-            reader.Close();
+            XPathDocument d;
+            using (XmlReader reader = XmlReader.Create(delURL, settings))
+                d = new XPathDocument(reader);
             XPathNavigator nav = d.CreateNavigator();
             nav.MoveToRoot();
             nav.MoveToFirstChild();
             // From the document root this moves down two levels, to the first child of the
             // document element; the feed's items are assumed to be that node's following siblings.
             nav.MoveToFirstChild();     // nav at rdf:RDF node
-            nav.MoveToNext();
-
+            if (nav.MoveToNext())       // none for a user with no bookmarks
             do 
             {
                 // Each item's children are read by position, in the order title, link,
@@ -142,8 +143,7 @@ namespace DeliciousBookmarkPlugin
 
             for (i = 0; i < size; i++)        // parse content
             { 
-                // Strictly later only. The saved time is midnight of the last run's day, so
-                // bookmarks added later that same day count as new again.
+                // Strictly later only.
                 if (date[i] > lastPostTime)
                 {
                     content = content + "<h1>" + "<a href=\"" + WebUtility.HtmlEncode(href[i]) + "\">" + WebUtility.HtmlEncode(title[i]) + "</a></h1>";
@@ -220,7 +220,8 @@ namespace DeliciousBookmarkPlugin
             string t =
                     lastPostTime.Year + "/" +
                     lastPostTime.Month + "/" +
-                    lastPostTime.Day;
+                    lastPostTime.Day + " " +
+                    lastPostTime.Hour + ":" + lastPostTime.Minute + ":" + lastPostTime.Second;
             lastTimeEle[0].Attributes[0].InnerText = t;
             XmlNodeList userNameEle = doc.GetElementsByTagName("username");
             userNameEle[0].Attributes[0].InnerText = username;

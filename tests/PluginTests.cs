@@ -98,7 +98,7 @@ public class PluginTests
         Assert.Equal(4, content.Split(new[] { "/tag/" }, StringSplitOptions.None).Length - 1);
         Assert.Contains("Auto parsed by", content);
         Assert.Equal("alice", Saved("//username/@name"));
-        Assert.Equal(now.Year + "/" + now.Month + "/" + now.Day, Saved("//lastposttime/@time"));
+        Assert.StartsWith(now.Year + "/" + now.Month + "/" + now.Day + " ", Saved("//lastposttime/@time"));
     }
 
     [Fact]
@@ -113,6 +113,7 @@ public class PluginTests
         Assert.DoesNotContain("example.net", content);
         Assert.DoesNotContain("No new bookmarks", content);
         Assert.Contains("No new bookmarks till now", Insert(null));
+        Assert.Contains("No new bookmarks till now", Insert("nobody"));
     }
 
     [Fact]
@@ -123,6 +124,6 @@ public class PluginTests
         new DeliciousBookmarkPlugin.DeliciousBookmarkPlugin().EditOptions(null);
         Assert.Equal("bob", _shown);
         Assert.Equal("carol", Saved("//username/@name"));
-        Assert.Equal("2026/11/1", Saved("//lastposttime/@time"));
+        Assert.Equal("2026/11/1 0:0:0", Saved("//lastposttime/@time"));
     }
 }
