@@ -90,7 +90,7 @@ namespace DeliciousBookmarkPlugin
             nav.MoveToFirstChild();
             // From the document root this moves down two levels, to the first child of the
             // document element; the feed's items are assumed to be that node's following siblings.
-            nav.MoveToFirstChild();     // nav at rdf:RDF node
+            nav.MoveToFirstChild();     // nav at the channel node
             if (nav.MoveToNext())       // none for a user with no bookmarks
             do 
             {
@@ -98,10 +98,10 @@ namespace DeliciousBookmarkPlugin
                 // description, creator, date, subject; a missing or reordered child shifts every
                 // later field.
                 nav.MoveToFirstChild();
-                title.Add(nav.Value);      // titile
+                title.Add(nav.Value);      // title
 
                 nav.MoveToNext();
-                href.Add(nav.Value);       // subject, actually it's url
+                href.Add(nav.Value);       // link, the bookmark's url
 
                 nav.MoveToNext();
                 description.Add(nav.Value);  // description
