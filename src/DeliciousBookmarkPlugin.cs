@@ -12,7 +12,7 @@ namespace DeliciousBookmarkPlugin
 {
     [WriterPlugin("366dd060-9c12-43e4-9367-2e6a06486fee", "Delecious Bookmarks",
         PublisherUrl = "http://publisher.example",
-        Description = ("Insert your up-to-date del.icio.us bookmarks"),
+        Description = "Insert your up-to-date del.icio.us bookmarks",
         HasEditableOptions = true,
         ImagePath = "delicious24.png")]
     [InsertableContentSource("del.icio.us bookmarks")]
